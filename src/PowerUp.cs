@@ -37,16 +37,16 @@ public class PowerUp : MonoBehaviour {
 			// A letter matching none of the four still consumes the pickup but leaves the fire
 			// mode unchanged.
 			if (active_letter == A) {
-				CharacterControl.itself.fire_mode = CharacterControl.FIREMODE_A;
+				CharacterControl.itself.fire_mode = CharacterControl.MODE_A;
 			}
 			else if (active_letter == P) {
-				CharacterControl.itself.fire_mode = CharacterControl.FIREMODE_P;
+				CharacterControl.itself.fire_mode = CharacterControl.MODE_P;
 			}
 			else if (active_letter == R) {
-				CharacterControl.itself.fire_mode = CharacterControl.FIREMODE_R;
+				CharacterControl.itself.fire_mode = CharacterControl.MODE_R;
 			}
 			else if (active_letter == S) {
-				CharacterControl.itself.fire_mode = CharacterControl.FIREMODE_S;
+				CharacterControl.itself.fire_mode = CharacterControl.MODE_S;
 			}
 			Destroy (gameObject);
 		}

@@ -65,7 +65,7 @@ public class SoundManager : MonoBehaviour {
 	void Update () 
 	{
 		switch (game_manager.state) {
-		case GameManager.STATE_INTRO:
+		case GameManager.STATE_START:
 
 			music_source.mute = true;
 
@@ -84,7 +84,7 @@ public class SoundManager : MonoBehaviour {
 			}
 			break;
 
-		case GameManager.STATE_GAME:
+		case GameManager.STATE_PLAY:
 
 			// The boss theme keeps the full volume set in PlayBoss and skips the fade logic.
 			if (play_boss_theme) {

@@ -1,0 +1,36 @@
+// Shared by the tests: they launch the program as the start does and drive it with its input lines.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Game
+{
+	// A fresh launch with nothing saved.
+	public static void Launch()
+	{
+		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game_tests_prefs.txt");
+		PlayerPrefs.DeleteAll();
+		Random.InitState(1);
+		Program.Boot();
+	}
+
+	public static void Play()
+	{
+		Launch();
+		Program.Run("click Play");
+	}
+
+	public static string Run(string line) { return Program.Run(line); }
+
+	public static GameObject Find(string name) { return Object.FindObjectsOfType<Transform>().First(t => t.gameObject.name == name).gameObject; }
+
+	public static T Find<T>(string name) { return Find(name).GetComponent<T>(); }
+
+	public static void Place(string name, float x, float z) { Find(name).transform.position = new Vector3(x, 0f, z); }
+
+	public static CharacterControl Player { get { return CharacterControl.itself; } }
+}
