@@ -170,7 +170,7 @@ namespace UnityEngine
 					float top = floor.Middle.y + floor.size.y * 0.5f;
 					if (own.Middle.y > top)
 					{
-						body.position += new Vector3(0f, top - (own.Middle.y - own.size.y * 0.5f), 0f);
+						body.position = new Vector3(body.position.x, top + own.size.y * 0.5f - (body.transform.rotation * own.center).y, body.position.z);
 						if (body.velocity.y < 0f)
 							body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
 					}
