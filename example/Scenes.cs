@@ -13,6 +13,8 @@ public static class Scenes
 	{
 		// The project's settings: a bomb thrown 20 u/s upward lands 1 s later.
 		Physics.gravity = new Vector3(0f, -40f, 0f);
+		// The player's bullets, on layer 8, pass through each other.
+		Physics.IgnoreLayerCollision(8, 8);
 		// Scene 0 ends at the King, scene 1 at Krampus.
 		SceneManager.AddScene(() => Level(true));
 		SceneManager.AddScene(() => Level(false));
@@ -85,6 +87,7 @@ public static class Scenes
 		bullet.speed = speed;
 		bullet.muzzle_flash = muzzle;
 		bullet.hit_effect = hit;
+		o.layer = tag == "bullet" ? 8 : 0;
 		return o;
 	}
 

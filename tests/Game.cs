@@ -22,6 +22,7 @@ static class Game
 	{
 		Launch();
 		Program.Run("click Play");
+		Program.Run("1");
 	}
 
 	public static string Run(string line) { return Program.Run(line); }
@@ -31,6 +32,13 @@ static class Game
 	public static T Find<T>(string name) { return Find(name).GetComponent<T>(); }
 
 	public static void Place(string name, float x, float z) { Find(name).transform.position = new Vector3(x, 0f, z); }
+
+	// The pixel under which the main camera sees this point of the ground.
+	public static string Pixel(float x, float z)
+	{
+		var pixel = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
+		return Mathf.RoundToInt(pixel.x) + " " + Mathf.RoundToInt(pixel.y);
+	}
 
 	public static CharacterControl Player { get { return CharacterControl.itself; } }
 }

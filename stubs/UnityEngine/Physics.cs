@@ -89,6 +89,19 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static HashSet<(BoxCollider, BoxCollider)> touching = new HashSet<(BoxCollider, BoxCollider)>();
+		static HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+
+		// The project's layer collision matrix: these two layers pass through each other.
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore)
+				ignored.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
+		}
+
+		static bool Meet(BoxCollider a, BoxCollider b)
+		{
+			return a.Body != b.Body && !ignored.Contains((Math.Min(a.gameObject.layer, b.gameObject.layer), Math.Max(a.gameObject.layer, b.gameObject.layer))) && a.Touches(b);
+		}
 
 		static BoxCollider[] Live()
 		{
@@ -133,6 +146,7 @@ namespace UnityEngine
 		{
 			float dt = Time.fixedDeltaTime;
 			var colliders = Live();
+			var met = new HashSet<(BoxCollider, BoxCollider)>();
 			foreach (var body in Object.FindObjectsOfType<Rigidbody>())
 			{
 				var move = Vector3.zero;
@@ -151,18 +165,16 @@ namespace UnityEngine
 					body.position += move;
 					continue;
 				}
-				// A fast body goes in small steps, so it still hits what lies on its path.
+				// A fast body goes in small steps, so it still meets what lies on its path.
 				int steps = Math.Max(1, (int)Math.Ceiling(move.magnitude / Math.Max(0.1f, Math.Min(own.size.x, Math.Min(own.size.y, own.size.z)) * 0.5f)));
 				for (int i = 0; i < steps; i++)
 				{
 					body.position += move / steps;
-					if (!body.isKinematic && !own.isTrigger && colliders.Any(c => !c.isTrigger && c.Body != body && own.Touches(c) && !touching.Contains(Pair(own, c))))
-					{
-						body.velocity = Vector3.zero;
-						break;
-					}
+					if (steps > 1)
+						foreach (var c in colliders.Where(c => Meet(own, c)))
+							met.Add(Pair(own, c));
 				}
-				// A falling body rests on top of a fixed collider under it.
+				// A falling body comes to rest on top of a fixed collider under it.
 				if (body.isKinematic || own.isTrigger)
 					continue;
 				foreach (var floor in colliders.Where(c => !c.isTrigger && c.Body == null && own.Touches(c)))
@@ -171,8 +183,7 @@ namespace UnityEngine
 					if (own.Middle.y > top)
 					{
 						body.position = new Vector3(body.position.x, top + own.size.y * 0.5f - (body.transform.rotation * own.center).y, body.position.z);
-						if (body.velocity.y < 0f)
-							body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
+						body.velocity = Vector3.zero;
 					}
 				}
 			}
@@ -183,8 +194,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Length; j++)
 				{
 					BoxCollider a = colliders[i], b = colliders[j];
-					var body = a.Body;
-					if ((body == null && b.Body == null) || body == b.Body || !a.enabled || !b.enabled || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy || !a.Touches(b))
+					if (a.Body == null && b.Body == null || !a.enabled || !b.enabled || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy || !(met.Contains(Pair(a, b)) || Meet(a, b)))
 						continue;
 					now.Add(Pair(a, b));
 					if (touching.Contains(Pair(a, b)))
