@@ -27,6 +27,16 @@ static class Game
 
 	public static string Run(string line) { return Program.Run(line); }
 
+	// Runs frame by frame until the status tells this, and returns what those frames told.
+	public static string RunUntil(string text)
+	{
+		string told = "";
+		for (int i = 0; i < 500 && !told.Contains(text); i++)
+			told += Program.Run("1");
+		Assert.Contains(text, told);
+		return told;
+	}
+
 	public static GameObject Find(string name) { return Object.FindObjectsOfType<Transform>().First(t => t.gameObject.name == name).gameObject; }
 
 	public static T Find<T>(string name) { return Find(name).GetComponent<T>(); }

@@ -75,7 +75,8 @@ public class MenuJobTests
 		Object.Destroy(Game.Find("boss_win"));
 		Assert.Contains("game STATE_WIN | player STATE_CINEMATIC", Game.Run("2"));
 		Assert.True(Game.Player.char_animator.GetCurrentAnimatorStateInfo(0).IsName("Win"));
-		Assert.DoesNotContain("STATE_HIDE", Game.Run("1"));
+		Game.Run("1");
+		Assert.All(Object.FindObjectsOfType<Snowman>(), s => Assert.Equal(Snowman.STATE_DIE, s.state));
 		Game.Run("200");
 		Assert.Equal(0f, PlayerPrefs.GetFloat("player_x", 1f));
 		Assert.True(GameManager.itself.transition_animator.GetCurrentAnimatorStateInfo(0).IsName("trans_in"));

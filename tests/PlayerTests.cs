@@ -98,7 +98,7 @@ public class PlayerTests
 		Assert.Contains("throw", Game.Run("1 rmb " + Game.Pixel(20f, 0f)));
 		Game.Run("60");
 		var bomb = Object.FindObjectsOfType<Bomb>().Single();
-		Near(new Vector3(20f, 0.25f, 0f), bomb.transform.position, 3f);
+		Near(new Vector3(20f, 0.25f, 0f), bomb.transform.position, 1.5f);
 		var status = Game.Run("100");
 		Assert.Contains("appeared explosion, removed bomb", status);
 		Assert.Equal("boom", GameObject.Find("explosion").tag);

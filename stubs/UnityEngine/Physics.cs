@@ -165,6 +165,7 @@ namespace UnityEngine
 					body.position += move;
 					continue;
 				}
+				float was = own.Middle.y;
 				// A fast body goes in small steps, so it still meets what lies on its path.
 				int steps = Math.Max(1, (int)Math.Ceiling(move.magnitude / Math.Max(0.1f, Math.Min(own.size.x, Math.Min(own.size.y, own.size.z)) * 0.5f)));
 				for (int i = 0; i < steps; i++)
@@ -180,7 +181,7 @@ namespace UnityEngine
 				foreach (var floor in colliders.Where(c => !c.isTrigger && c.Body == null && own.Touches(c)))
 				{
 					float top = floor.Middle.y + floor.size.y * 0.5f;
-					if (own.Middle.y > top)
+					if (was > top)
 					{
 						body.position = new Vector3(body.position.x, top + own.size.y * 0.5f - (body.transform.rotation * own.center).y, body.position.z);
 						body.velocity = Vector3.zero;
