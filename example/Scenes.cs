@@ -253,7 +253,7 @@ public static class Scenes
 		easter_egg.dead_object = Make("egg_dead", egg);
 
 		// The boss, with its camera, health bar and win trigger, which the level waits on.
-		var bar = Make("boss_health", manager.ui);
+		var bar = Hidden(Make("boss_health", manager.ui));
 		var slide = new GameObject("health_slide").AddComponent<RectTransform>();
 		slide.parent = bar.transform;
 		var win = Make("boss_win");
