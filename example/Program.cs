@@ -56,11 +56,20 @@ public static class Program
 		}
 		if (words.Length == 0 || !int.TryParse(words[0], out int frames))
 			return "refused: say click NAME, or N [w|a|s|d|esc|lmb|rmb]... [X Y]";
-		var keys = words.Skip(1).Where(CONTROLS.ContainsKey).Select(w => CONTROLS[w]).ToArray();
-		var pixel = words.Skip(1).Where(w => !CONTROLS.ContainsKey(w)).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
-		if (pixel.Length == 2)
+		var keys = new List<KeyCode>();
+		var pixel = new List<float>();
+		foreach (var word in words.Skip(1))
+		{
+			if (CONTROLS.TryGetValue(word, out var key))
+				keys.Add(key);
+			else if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
+				pixel.Add(number);
+			else
+				return "refused: unknown control " + word;
+		}
+		if (pixel.Count == 2)
 			Input.mousePosition = new Vector3(pixel[0], pixel[1], 0f);
-		Input.Hold(keys);
+		Input.Hold(keys.ToArray());
 		for (int i = 0; i < frames && !quit; i++)
 			Engine.Step();
 		Input.Hold();

@@ -82,7 +82,6 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public float distance;
-		public Collider collider;
 	}
 
 	public static class Physics
@@ -134,7 +133,7 @@ namespace UnityEngine
 				}
 				if (near <= far && near < hit.distance)
 				{
-					hit = new RaycastHit { point = ray.origin + ray.direction * near, distance = near, collider = c };
+					hit = new RaycastHit { point = ray.origin + ray.direction * near, distance = near };
 					found = true;
 				}
 			}
