@@ -194,10 +194,11 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Length; j++)
 				{
 					BoxCollider a = colliders[i], b = colliders[j];
-					if (a.Body == null && b.Body == null || !a.enabled || !b.enabled || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy || !(met.Contains(Pair(a, b)) || Meet(a, b)))
+					var pair = Pair(a, b);
+					if (a.Body == null && b.Body == null || !a.enabled || !b.enabled || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy || !(met.Contains(pair) || Meet(a, b)))
 						continue;
-					now.Add(Pair(a, b));
-					if (touching.Contains(Pair(a, b)))
+					now.Add(pair);
+					if (touching.Contains(pair))
 						continue;
 					if (a.isTrigger || b.isTrigger)
 					{
