@@ -58,10 +58,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				for (var t = transform; t != null; t = t.parent)
-					if (t.GetComponent<Rigidbody>() != null)
-						return t.GetComponent<Rigidbody>();
-				return null;
+				Rigidbody body = null;
+				for (var t = transform; body == null && t != null; t = t.parent)
+					body = t.GetComponent<Rigidbody>();
+				return body;
 			}
 		}
 	}
