@@ -146,7 +146,7 @@ public class King : MonoBehaviour {
 			spawn_timer += Time.deltaTime;
 		}
 
-		if (state != STATE_JUMP && Vector3.Distance (character.rigid_body.position, transform.position) < 10f) {
+		if (state != STATE_JUMP && state != STATE_DEAD && Vector3.Distance (character.rigid_body.position, transform.position) < 10f) {
 			animator.SetTrigger ("jump");
 			state = STATE_JUMP;
 			return;

@@ -77,6 +77,10 @@ public class BossTests
 		Game.Run("30");
 		Assert.Equal(King.STATE_DEAD, king.state);
 		Assert.Equal(0f, king.health_slide.localScale.x);
+		// Dead, he no longer jumps at a player who comes near.
+		Game.Place("player", 300f, -9f);
+		Game.Run("1");
+		Assert.Equal(King.STATE_DEAD, king.state);
 		Game.RunUntil("removed boss_win");
 		Assert.Contains("game STATE_WIN", Game.Run("1"));
 	}
