@@ -275,6 +275,7 @@ public class Snowman : MonoBehaviour {
 			if (character.state == 4) {
 				state = STATE_IDLE;
 				animator.SetTrigger ("idle");
+				break;
 			}
 
 			// Snowmen that started idle skip Roar, so they scream when they first run.
@@ -308,6 +309,7 @@ public class Snowman : MonoBehaviour {
 			if (character.state == 4) {
 				state = STATE_IDLE;
 				animator.SetTrigger ("idle");
+				break;
 			}
 
 			if (!animator.GetCurrentAnimatorStateInfo (0).IsName ("Attack")) {

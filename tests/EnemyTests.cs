@@ -32,6 +32,15 @@ public class EnemyTests
 		Assert.Equal(CharacterControl.STATE_DEAD, Game.Player.state);
 		Assert.Equal(Snowman.STATE_WIN, leader.state);
 		Assert.All(Snowmen("snowman_follower"), s => Assert.Equal(Snowman.STATE_IDLE, s.state));
+
+		// One that is attacking when the player dies otherwise drops to idle and stays there.
+		Game.Play();
+		Game.Place("snowman_back", -26f, 0f);
+		var back = Game.Find<Snowman>("snowman_back");
+		Game.RunUntil("snowman_back STATE_ATTACK");
+		Game.Player.Kill();
+		Game.Run("60");
+		Assert.Equal(Snowman.STATE_IDLE, back.state);
 	}
 
 	[Fact]
