@@ -116,6 +116,8 @@ public class CharacterControl : MonoBehaviour
 
     public void Kill()
     {
+        if (state == STATE_DEAD)
+            return;
         // FixedUpdate reloads the active scene once death_timer runs out.
         state = STATE_DEAD;
         char_animator.SetTrigger("dead");
