@@ -201,8 +201,8 @@ public class Snowman : MonoBehaviour {
 	void FixedUpdate () 
 	{
 		if (state != STATE_DIE) {
-			// Falling below -30, or GameManager state 5, kills every live snowman.
-			if (rigid_body.position.y < -30f || GameManager.itself.state == 5) {
+			// Falling below -30, or the level being won, kills every live snowman.
+			if (rigid_body.position.y < -30f || GameManager.itself.state == GameManager.STATE_WIN) {
 				Kill ();
 			}
 		}
@@ -250,9 +250,9 @@ public class Snowman : MonoBehaviour {
 
 		case STATE_IDLE:
 
-			// While the character is in state 4, idle snowmen stay put, and running or attacking
+			// While the player is dead, idle snowmen stay put, and running or attacking
 			// ones drop back to idle.
-			if (character.state == 4) {
+			if (character.state == CharacterControl.STATE_DEAD) {
 				return;
 			}
 
@@ -272,7 +272,7 @@ public class Snowman : MonoBehaviour {
 
 		case STATE_RUN:
 
-			if (character.state == 4) {
+			if (character.state == CharacterControl.STATE_DEAD) {
 				state = STATE_IDLE;
 				animator.SetTrigger ("idle");
 				break;
@@ -306,7 +306,7 @@ public class Snowman : MonoBehaviour {
 
 		case STATE_ATTACK:
 
-			if (character.state == 4) {
+			if (character.state == CharacterControl.STATE_DEAD) {
 				state = STATE_IDLE;
 				animator.SetTrigger ("idle");
 				break;
