@@ -16,7 +16,7 @@ public class CharacterControl : MonoBehaviour
     public int state;
 
     /// <summary>
-    /// Used as indices 0 to 3 into modes_bullets. modes_sounds is read only at 1 and 3.
+    /// Used as indices into modes_bullets. modes_sounds is read only at MODE_S and MODE_R.
     /// </summary>
     public const int MODE_P = 0;
     public const int MODE_S = 1;
@@ -35,7 +35,7 @@ public class CharacterControl : MonoBehaviour
     private float foot_tempo = 0f;
     private int foot_num = 0;
 
-    public int fire_mode = 0;
+    public int fire_mode = MODE_P;
 
     public CameraControl camera_control;
 
@@ -231,7 +231,7 @@ public class CharacterControl : MonoBehaviour
                         int rnd = Mathf.RoundToInt(Random.Range(0, P_sounds.Length));
                         audio_source.PlayOneShot(P_sounds[rnd]);
                         // Spread of plus or minus 2 degrees around the facing direction.
-                        Instantiate(modes_bullets[0], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y - 2f + Random.value * 4f, 0f)));
+                        Instantiate(modes_bullets[MODE_P], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y - 2f + Random.value * 4f, 0f)));
                         fire_rate = 0.3f;
                     }
                     break;
@@ -239,11 +239,11 @@ public class CharacterControl : MonoBehaviour
                 case MODE_S:
                     if (fire_rate < 0f)
                     {
-                        audio_source.PlayOneShot(modes_sounds[1]);
+                        audio_source.PlayOneShot(modes_sounds[MODE_S]);
                         // Six pellets per shot, each within plus or minus 20 degrees.
                         for (int i = 0; i < 6; i++)
                         {
-                            Instantiate(modes_bullets[1], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y - 20f + Random.value * 40f, 0f)));
+                            Instantiate(modes_bullets[MODE_S], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y - 20f + Random.value * 40f, 0f)));
                         }
                         fire_rate = 0.8f;
                     }
@@ -255,7 +255,7 @@ public class CharacterControl : MonoBehaviour
                         int rnd = Mathf.RoundToInt(Random.Range(0, A_sounds.Length));
                         audio_source.PlayOneShot(A_sounds[rnd]);
                         // Spread of plus or minus 10 degrees.
-                        Instantiate(modes_bullets[2], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y - 10f + Random.value * 20f, 0f)));
+                        Instantiate(modes_bullets[MODE_A], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y - 10f + Random.value * 20f, 0f)));
                         fire_rate = 0.1f;
                     }
                     break;
@@ -263,8 +263,8 @@ public class CharacterControl : MonoBehaviour
                 case MODE_R:
                     if (fire_rate < 0f)
                     {
-                        audio_source.PlayOneShot(modes_sounds[3]);
-                        Instantiate(modes_bullets[3], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y, 0f)));
+                        audio_source.PlayOneShot(modes_sounds[MODE_R]);
+                        Instantiate(modes_bullets[MODE_R], gun_barell.position, Quaternion.Euler(new Vector3(0f, this_transform.rotation.eulerAngles.y, 0f)));
                         fire_rate = 1f;
                     }
                     break;
