@@ -55,7 +55,7 @@ public class King : MonoBehaviour {
 	{
 		audio_source = GetComponent<AudioSource> ();
 		Health_Bar.SetActive (false);
-		state = 0;
+		state = STATE_IDLE;
 		character = CharacterControl.itself;
 		new_rot = transform.rotation;
 	}
@@ -173,15 +173,15 @@ public class King : MonoBehaviour {
 
 				// Yaw of the look direction relative to the boss. 45–135 turns right, 225–315
 				// turns left and 135–225 turns left. Within 45 of straight ahead there is no turn.
-				var rad = (look_transform.rotation * Quaternion.Inverse (transform.rotation));
-				Debug.Log (rad.eulerAngles.y);
+				var relative_rot = (look_transform.rotation * Quaternion.Inverse (transform.rotation));
+				Debug.Log (relative_rot.eulerAngles.y);
 
 				// A yaw of exactly 0 is treated as 360 before 90 is added or subtracted.
 				if (this_rot == 0f) {
 					this_rot = 360f;
 				}
 					
-				if (rad.eulerAngles.y > 45f && rad.eulerAngles.y < 135f) {
+				if (relative_rot.eulerAngles.y > 45f && relative_rot.eulerAngles.y < 135f) {
 					old_rot = transform.rotation;
 					timer = 0f;
 					new_rot = Quaternion.Euler (new Vector3 (0f, this_rot + 90f, 0f));
@@ -190,7 +190,7 @@ public class King : MonoBehaviour {
 					return;
 				}
 
-				if (rad.eulerAngles.y < 315f && rad.eulerAngles.y > 225f) {
+				if (relative_rot.eulerAngles.y < 315f && relative_rot.eulerAngles.y > 225f) {
 					old_rot = transform.rotation;
 					timer = 0f;
 					new_rot = Quaternion.Euler (new Vector3 (0f, this_rot - 90f, 0f));
@@ -199,7 +199,7 @@ public class King : MonoBehaviour {
 					return;
 				}
 
-				if (rad.eulerAngles.y > 135f && rad.eulerAngles.y < 225f) {
+				if (relative_rot.eulerAngles.y > 135f && relative_rot.eulerAngles.y < 225f) {
 					old_rot = transform.rotation;
 					timer = 0f;
 					new_rot = Quaternion.Euler (new Vector3 (0f, this_rot - 90f, 0f));
