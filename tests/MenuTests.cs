@@ -15,10 +15,7 @@ public class MenuTests
 		Assert.False(GameManager.itself.start_screen.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 	}
-}
 
-public class MenuJobTests
-{
 	[Fact]
 	public void StartScreenShowsCreditsAndExits()
 	{
